@@ -6,6 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Debug overlay. With enableDebugMode off, nothing is built and AddTrace does nothing.
 /// </summary>
+[DefaultExecutionOrder(-300)]
 public class DebugManager : MonoBehaviour
 {
     public bool enableDebugMode = true;

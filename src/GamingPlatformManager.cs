@@ -218,5 +218,10 @@ public class GamingPlatformManager : MonoBehaviour
 
 	public void ResetAchievements()
 	{
+		for (int i = 0; i < achievements.Count; i++)
+		{
+			achievements[i].achievement.isLocked = true;
+		}
+		SaveAchievements();
 	}
 }

@@ -44,6 +44,8 @@ public partial class MainMenuDef : MonoBehaviour
 	public SoundAssetSo menuIntroBatSa;
 	public SoundAssetSo menuSCFTSa;
 
+	private Sequence logoAnim;
+
 	private void OnEnable ()
 	{
 		GameStateManager.onStateChanged += HandleStateChanged;
@@ -168,6 +170,45 @@ public partial class MainMenuDef : MonoBehaviour
 		sequence.Join (credits.DOAnchorPos (Vector2.zero, inTime + Random.Range (-ratio, ratio)).SetEase (Ease.OutBack));
 		sequence.Join (disclaimers.DOAnchorPos (Vector2.zero, inTime + Random.Range (-ratio, ratio)).SetEase (Ease.OutBack).SetDelay (0.25f));
 		sequence.AppendCallback (UiManager.AllowInteraction);
+	}
+
+	private void AnimateLogo ()
+	{
+		logoAnim.Kill ();
+		// Idle bob of the logo in place, looping until Hide stops it.
+		logoAnim = DOTween.Sequence ();
+		logoAnim.AppendInterval (0.25f);
+		logoAnim.AppendCallback (() => MoveLogoY (8));
+		logoAnim.AppendInterval (0.25f);
+		logoAnim.AppendCallback (() => MoveLogoY (-8));
+		logoAnim.SetLoops (-1, LoopType.Restart);
+	}
+
+	private void MoveLogoY (float y)
+	{
+		Vector2 newPos = logo.anchoredPosition;
+		newPos.y += y;
+		logo.anchoredPosition = newPos;
+	}
+
+	private void Hide (TweenCallback callback)
+	{
+		logoAnim.Kill ();
+		float ratio = outTime * outTimeRandomRatio;
+
+		// Input stays blocked until every panel is back at its hide position.
+		UiManager.PreventInteraction ();
+		Sequence sequence = DOTween.Sequence ();
+		sequence.Append (superBattle.DOAnchorPos (superBattleHidePos, outTime + Random.Range (-ratio, ratio)).SetEase (Ease.InBack));
+		sequence.Join (versusBattle.DOAnchorPos (versusBattleHidePos, outTime + Random.Range (-ratio, ratio)).SetEase (Ease.InBack));
+		sequence.Join (settings.DOAnchorPos (settingsHidePos, outTime + Random.Range (-ratio, ratio)).SetEase (Ease.InBack));
+		sequence.Join (credits.DOAnchorPos (creditsHidePos, outTime + Random.Range (-ratio, ratio)).SetEase (Ease.InBack));
+		sequence.Join (disclaimers.DOAnchorPos (disclaimersHidePos, outTime + Random.Range (-ratio, ratio)).SetEase (Ease.InBack));
+		sequence.Join (logo.DOAnchorPos (logoHidePos, outTime + Random.Range (-ratio, ratio)).SetEase (Ease.InBack));
+		sequence.Join (presents.DOAnchorPos (presentsHidePos, outTime + Random.Range (-ratio, ratio)).SetEase (Ease.InBack));
+		sequence.AppendCallback (() => container.SetActive (false));
+		sequence.AppendCallback (UiManager.AllowInteraction);
+		sequence.AppendCallback (callback);
 	}
 
 	private void CloseSettingsScreen ()

@@ -1,5 +1,6 @@
 using UnityEngine;
 
+[DefaultExecutionOrder(-400)]
 public class Managers : MonoBehaviour {
 	public static GameObject DataManagers;
 	public static GameObject GameManagers;

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 /// Keeps the native aspect on screen by widening the orthographic size when the screen is narrower
 /// than the native ratio.
 /// </summary>
+[DefaultExecutionOrder(-200)]
 public class ResolutionManager : MonoBehaviour
 {
 	public Camera				mCamera;

@@ -95,4 +95,14 @@ public partial class ScoreDef : MonoBehaviour {
     playerScoreColor.g = isColored ? 1 : 0;
     playerScore.color = playerScoreColor;
   }
+
+  void DisplayScoreAnim(Image playerScore, int score) {
+    DisplayScore(playerScore, score);
+
+    // Fades back to the uncoloured state a reset shows; the tween is on the Image so pause and
+    // DisplayScore's DOKill reach it.
+    Color uncoloredColor = playerScore.color;
+    uncoloredColor.g = 0;
+    playerScore.DOColor(uncoloredColor, scoreFadeOutTime).SetDelay(scoreDisplayTime);
+  }
 }

@@ -4,6 +4,7 @@ using UnityEngine;
 /// Converts between reference pixels, screen pixels and world units, using the resolution found by
 /// ResolutionManager.
 /// </summary>
+[DefaultExecutionOrder(-100)]
 public class ScreenManager : MonoBehaviour
 {
     private ResolutionManager resolutionManager;

@@ -18,6 +18,7 @@ public partial class TimeAttackDef : MonoBehaviour
 	private Text timer;
 
 	private float numberWidth;
+	private TimeAttackManager timeAttackManager;
 
 	#region Events
 	void OnEnable ()
@@ -48,10 +49,12 @@ public partial class TimeAttackDef : MonoBehaviour
 		// All digit images are assumed to share the width of the first one; scoreNumbers must not
 		// be empty.
 		numberWidth = scoreNumbers [0].rectTransform.rect.width;
+		timeAttackManager = Managers.GameManagers.GetComponent<TimeAttackManager> ();
 	}
 
 	void Update ()
 	{
+		timer.text = timeAttackManager.GetTimeLeft ().ToString ();
 	}
 
 	#endregion
@@ -125,6 +128,16 @@ public partial class TimeAttackDef : MonoBehaviour
 		// Completes any running digit tween first so it can't overwrite the sprite set next.
 		scoreNumbers [scoreImageIndex].DOKill (true);
 		scoreNumbers [scoreImageIndex].sprite = numbers [n];
+	}
+
+	private void DisplayScoreAnim (int scoreImageIndex, int n, int playerId)
+	{
+		DisplayScore (scoreImageIndex, n);
+		Image scoreImage = scoreNumbers [scoreImageIndex];
+		Color restColor = scoreImage.color;
+		// Tinted in the scorer's colour, as GoalExplosionDef maps them, then faded back.
+		scoreImage.color = playerId == 0 ? ColorManager.red : ColorManager.blue;
+		scoreImage.DOColor (restColor, scoreFadeOutTime).SetDelay (scoreDisplayTime);
 	}
 	#endregion
 }

@@ -127,9 +127,14 @@ public class TimeAttackManager : MonoBehaviour {
 	}
 
 	void StartTimer () {
+		StopTimer();
+		timerCoroutine = Timer();
+		StartCoroutine(timerCoroutine);
 	}
 
 	void StopTimer () {
+		if (timerCoroutine != null) StopCoroutine(timerCoroutine);
+		timerCoroutine = null;
 	}
 
 	void AddTime (float time) {

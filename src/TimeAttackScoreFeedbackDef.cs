@@ -42,6 +42,23 @@ public partial class TimeAttackScoreFeedbackDef : MonoBehaviour
 		}
 	}
 
+	private void Display (int addedPoints)
+	{
+		mRectTransform.DOKill ();
+		mText.DOKill ();
+		mText.text = "+" + addedPoints;
+		mText.enabled = true;
+		mRectTransform.anchoredPosition = startPos;
+		Color color = mText.color;
+		color.a = 1f;
+		mText.color = color;
+		color.a = 0f;
+
+		// Rises and fades out, then hides.
+		mRectTransform.DOAnchorPos (startPos + new Vector2 (0f, 40f), 1.2f).SetEase (Ease.OutCubic);
+		mText.DOColor (color, 1.2f).OnComplete (Hide);
+	}
+
 	private void Hide ()
 	{
 		mText.enabled = false;

@@ -46,7 +46,7 @@ public class TransitionDef : MonoBehaviour
     /// pattern is drawn, the noise fades out over outTime, and the image is disabled. With 0.45,
     /// 0.1 and 0.85, the callback fires at 0.56 s and the image hides at 1.41 s.
     /// </summary>
-    public static void Display(TweenCallback callback, float inTime, float flashTime, float outTime, bool isFront = false)
+    public static void Display(TweenCallback callback, float inTime = 0.45f, float flashTime = 0.1f, float outTime = 0.85f, bool isFront = false)
     {
         // When isFront is false, the overlay draws behind its siblings.
         if (!isFront)

@@ -7,7 +7,7 @@ public class UnlockConditionsDm : MonoBehaviour {
     public static PlayerStatsDm playerStatsDm;
 
     public enum UnlockConditionType {
-        ULTRAHITLEVEL, GOALSPEED, HISCORE, SUPERHITCOUNT, ULTRAHITCOUNT
+        ULTRAHITLEVEL, GOALSPEED, HISCORE, SUPERHITCOUNT, ULTRAHITCOUNT, VIKING_SPIRIT
     };
 
     [System.Serializable]
