@@ -323,7 +323,7 @@ public static class Scene
         GameObject counter = Node("Container", speedCounter);
         Picture(Node("Bg", counter), "speed panel");
         GameObject digits = Node("Digits", counter);
-        for (int i = 0; i < 3; i++) Picture(Panel("Digit" + i, digits, -40 + 40 * i, 0), "0");
+        for (int i = 0; i < 3; i++) Picture(Panel("SpeedDigit" + i, digits, -40 + 40 * i, 0), "0");
         speedCounter.AddComponent<Animator>();
         speedCounter.AddComponent<SpeedCounterDef>().numbers = numbers;
     }
@@ -337,7 +337,7 @@ public static class Scene
         Panel("Timer", container, 0, 320).AddComponent<Text>();
         for (int i = 0; i < 4; i++)
         {
-            GameObject digit = Panel("Digit" + i, container, 0, 250);
+            GameObject digit = Panel("TaDigit" + i, container, 0, 250);
             ((RectTransform)digit.transform).sizeDelta = new Vector2(72, 96);
             Image image = Picture(digit, "0");
             image.enabled = false;
@@ -448,7 +448,7 @@ public static class Scene
         totalDef.numbers = numbers;
         for (int i = 0; i < 4; i++)
         {
-            Image digit = Picture(Node("Digit" + i, total), "0");
+            Image digit = Picture(Node("TotalDigit" + i, total), "0");
             digit.enabled = false;
             totalDef.scoreNumbers.Add(digit);
         }

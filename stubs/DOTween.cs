@@ -206,7 +206,7 @@ namespace DG.Tweening
             foreach (Item item in items.ToList())
             {
                 if (killed && !isComplete) return;
-                if (item.callback != null)
+                if (item.tween == null)
                 {
                     if (from < item.start && item.start <= localPosition) Call(item.callback);
                 }
