@@ -23,6 +23,8 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Console.SetOut(output);
+        Screen.width = 1280;
+        Screen.height = 720;
         Start();
     }
 
@@ -33,8 +35,6 @@ public abstract class GameTest : IDisposable
         TimeManager.Pause(false);
         MatchManager.gameMode = MatchManager.GameMode.NULL;
         UiManager.areInteractionsAllowed = true;
-        Screen.width = 1280;
-        Screen.height = 720;
         PlayerPrefs.path = prefsPath;
         PlayerPrefs.Reload();
         Scene.Build();
