@@ -13,8 +13,10 @@ public static class Scene
 {
     static readonly List<Sprite> numbers = new List<Sprite>();
 
+    /// <summary>Any scene loaded before is put away first.</summary>
     public static void Build()
     {
+        Engine.Unload();
         numbers.Clear();
         for (int i = 0; i < 10; i++) numbers.Add(Art(i.ToString()));
 

@@ -31,20 +31,17 @@ public abstract class GameTest : IDisposable
     /// <summary>The app starts (again), on the same prefs file.</summary>
     protected void Start()
     {
-        Engine.Unload();
+        Scene.Build();
         TimeManager.Pause(false);
         MatchManager.gameMode = MatchManager.GameMode.NULL;
         UiManager.areInteractionsAllowed = true;
         PlayerPrefs.path = prefsPath;
-        PlayerPrefs.Reload();
-        Scene.Build();
         Engine.Load();
         Engine.Frame();
     }
 
     public void Dispose()
     {
-        Engine.Unload();
         Console.SetOut(console);
         File.Delete(prefsPath);
         List<string> errors = Engine.errors.Select(e => e.ToString()).ToList();

@@ -28,8 +28,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         /// <summary>Triggers set and not consumed: there are no animation states here to consume them.</summary>
-        public readonly HashSet<string> triggers = new HashSet<string>();
-        public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        readonly HashSet<string> triggers = new HashSet<string>();
+        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public float speed = 1f;
 
         public void SetTrigger(string name) { triggers.Add(name); }
@@ -47,7 +47,7 @@ namespace UnityEngine
         public bool enableEmission = true;
         public float emissionRate = 10f;
         public float playbackSpeed = 1f;
-        public int particleCount;
+        int particleCount;
 
         public bool isPlaying { get { return playing && !paused; } }
         public bool isPaused { get { return paused; } }
@@ -134,8 +134,7 @@ namespace UnityEngine
 
     public enum TextureWrapMode
     {
-        Repeat,
-        Clamp
+        Repeat
     }
 
     public enum FilterMode
@@ -164,7 +163,6 @@ namespace UnityEngine
         public int height { get; private set; }
 
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
 
         /// <summary>

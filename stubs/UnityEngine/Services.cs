@@ -21,8 +21,7 @@ namespace UnityEngine
         Began,
         Moved,
         Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch
@@ -107,11 +106,8 @@ namespace UnityEngine
 
     public enum LogType
     {
-        Error,
-        Assert,
         Warning,
-        Log,
-        Exception
+        Log
     }
 
     public static class Application
@@ -166,8 +162,19 @@ namespace UnityEngine
         static Dictionary<string, int> ints;
         static Dictionary<string, string> strings;
 
-        /// <summary>Where the prefs are kept; the host or a test may point it elsewhere before first use.</summary>
-        public static string path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "arcade-game", "playerprefs.json");
+        static string filePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "arcade-game", "playerprefs.json");
+
+        /// <summary>Where the prefs are kept; pointing it at a file reads that file at next use.</summary>
+        public static string path
+        {
+            get { return filePath; }
+            set
+            {
+                filePath = value;
+                ints = null;
+                strings = null;
+            }
+        }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
 
@@ -212,13 +219,6 @@ namespace UnityEngine
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
             var stored = new Dictionary<string, object> { { "ints", ints }, { "strings", strings } };
             File.WriteAllText(path, JsonSerializer.Serialize(stored));
-        }
-
-        /// <summary>Forgets what is in memory, so the next use reads the file at path again.</summary>
-        public static void Reload()
-        {
-            ints = null;
-            strings = null;
         }
 
         static void Load()
