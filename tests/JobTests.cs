@@ -223,6 +223,13 @@ public class JobTests : GameTest
         Assert.Equal(GameStateManager.GameState.MENU, State);
         Run("wait 1.2", "click CreditsButton", "wait 1.2", "key Escape");
         Assert.Equal(GameStateManager.GameState.MENU, State);
+        Run("wait 1.2", "click SuperButton");
+        WaitFor(() => Ball.ballState == BallManager.BallState.SERVE && Player(Server).playerState == PlayerController.PlayerState.SERVE);
+        ServeStraight();
+        MoveAway(1 - Server);
+        WaitFor(() => State == GameStateManager.GameState.RESULT);
+        Run("wait 1.5", "key Escape");
+        WaitFor(() => State == GameStateManager.GameState.MENU);
 
         string example = Path.Combine(System.AppContext.BaseDirectory, "Example.dll");
         var start = new ProcessStartInfo("dotnet", "\"" + example + "\"") { RedirectStandardInput = true, RedirectStandardOutput = true };
@@ -283,9 +290,10 @@ public class JobTests : GameTest
         WaitFor(() => State == GameStateManager.GameState.RESULT);
         Run("wait 1.5");
         Assert.True(Get<Button>("TaReplayButton").interactable);
-        Run("click TaReplayButton", "click TaMenuButton");
-        WaitFor(() => !Everyplay.IsRecording());
-        Run("wait 3", "click RecorderButton");
+        Run("click TaReplayButton");
+        Assert.False(Everyplay.IsRecording());
+        Assert.Contains("[recorder] replay: ", output.ToString());
+        Run("click TaMenuButton", "wait 3", "click RecorderButton");
         Assert.Contains(" recording(s)", output.ToString());
         Assert.Contains("gamemodename Super Training, gamemodetext My Best is 1, score 1", output.ToString());
     }

@@ -198,7 +198,10 @@ public class BallRuleTests : GameTest
         Assert.InRange((float)typeof(TimeAttackManager).GetField("timeLeft", Private).GetValue(Get<TimeAttackManager>()) - timeLeft, 4.9f, 5f);
         float hitTime = Time.time;
 
-        SuperHitWhenInReach(server);
+        WaitForReach(server);
+        timeLeft = (float)typeof(TimeAttackManager).GetField("timeLeft", Private).GetValue(Get<TimeAttackManager>());
+        Run("tap " + X(server) + " 360");
+        Assert.InRange((float)typeof(TimeAttackManager).GetField("timeLeft", Private).GetValue(Get<TimeAttackManager>()) - timeLeft, 9.9f, 10f);
         Assert.Equal(3, Ball.superHitLevel);
         Assert.Equal(0.96f, Ball.multiSuperHitChargeTime, 3);
         Assert.Equal(7, Get<TimeAttackManager>().GetScore());
