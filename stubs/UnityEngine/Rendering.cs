@@ -15,7 +15,6 @@ namespace UnityEngine
         public Material material
         {
             get { return instanceMaterial ?? (instanceMaterial = new Material(Shader.Find("Sprites/Default"))); }
-            set { instanceMaterial = value; }
         }
     }
 
@@ -180,13 +179,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Named for its texture; nothing is drawn here.</summary>
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { texture = texture, name = texture.name };
+            return new Sprite { name = texture.name };
         }
     }
 }
