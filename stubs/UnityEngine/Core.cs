@@ -29,8 +29,6 @@ namespace UnityEngine
         }
 
         internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
-
-        public override string ToString() { return name; }
     }
 
     public class ScriptableObject : Object
