@@ -101,7 +101,6 @@ public static class Everyplay
 
     public delegate void ReadyForRecordingDelegate(bool enabled);
 
-    static ReadyForRecordingDelegate readyForRecording;
     static readonly List<Recording> recordings = new List<Recording>();
     static Recording current;
     static float startTime;
@@ -109,15 +108,11 @@ public static class Everyplay
     static float pausedFor;
     static bool paused;
 
-    /// <summary>Raised for each subscriber as it subscribes: the recorder is ready here.</summary>
+    /// <summary>Raised for each subscriber as it subscribes, and only then: the recorder is ready here.</summary>
     public static event ReadyForRecordingDelegate ReadyForRecording
     {
-        add
-        {
-            readyForRecording += value;
-            value(true);
-        }
-        remove { readyForRecording -= value; }
+        add { value(true); }
+        remove { }
     }
 
     public static bool IsRecordingSupported() { return true; }
