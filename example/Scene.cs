@@ -24,8 +24,8 @@ public static class Scene
         GameObject managers = Node("Managers");
         managers.AddComponent<Managers>();
         GameObject dataManagers = Node("DataManagers", managers);
-        dataManagers.AddComponent<PlayerStatsDm>();
         dataManagers.AddComponent<GameStatsDm>();
+        dataManagers.AddComponent<PlayerStatsDm>();
         dataManagers.AddComponent<UnlockConditionsDm>();
         dataManagers.AddComponent<AchievementsDm>();
         GameObject gameManagers = Node("GameManagers", managers);
@@ -127,7 +127,7 @@ public static class Scene
 
         SplashScreens(canvas, bgCamera);
         MainMenu(canvas, everyPlayManager);
-        Score(canvas);
+        Score(canvasScore);
         TimeAttackHud(canvas);
         PauseScreenDef pauseScreen = PauseScreen(canvas);
         SettingsScreen(canvas);

@@ -51,7 +51,10 @@ public class MobileFeaturesManager : MonoBehaviour
 			case GameStateManager.GameState.MENU:
 				//Exit
 				if (!Application.isEditor)
+				{
+					PlayerPrefs.Save ();
 					Process.GetCurrentProcess().Kill();
+				}
 				break;
 			case GameStateManager.GameState.SETTINGS:
 				GameStateManager.SwitchState(GameStateManager.prevGameState);

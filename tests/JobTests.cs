@@ -15,6 +15,7 @@ public class JobTests : GameTest
         string first = Show();
         Assert.Contains("SplashScreens/Container/StudioLogo", first);
         Assert.Contains("studio jingle", first);
+        Assert.DoesNotContain("P1Score", first);
         Color background = Get<Camera>("BgCamera").backgroundColor;
         Assert.True(background.b == 0.1f || background.b == 0.3f);
 
@@ -26,7 +27,9 @@ public class JobTests : GameTest
 
         Run("wait 2");
         Assert.Equal(GameStateManager.GameState.INITMENU, State);
-        Assert.DoesNotContain("EngineLogo", Show());
+        string menu = Show();
+        Assert.DoesNotContain("EngineLogo", menu);
+        Assert.Contains("CanvasScore/Score/P1Score", menu);
     }
 
     [Fact]
@@ -231,17 +234,25 @@ public class JobTests : GameTest
         Run("wait 1.5", "key Escape");
         WaitFor(() => State == GameStateManager.GameState.MENU);
 
+        // The back key in the menu closes the app; a setting changed just before is kept.
+        string data = Path.Combine(Path.GetTempPath(), "data-" + System.Guid.NewGuid().ToString("N"));
+        Process app = StartApp(data, "wait 8\nclick SettingsButton\nwait 1.2\nclick MuteButton\nkey Escape\nwait 1.2\nkey Escape\nshow\n");
+        Assert.DoesNotContain("time ", app.StandardOutput.ReadToEnd());
+        app.WaitForExit();
+        Assert.NotEqual(0, app.ExitCode);
+        Assert.Contains("menu music (muted)", StartApp(data, "wait 8\nshow\n").StandardOutput.ReadToEnd());
+        Directory.Delete(data, true);
+    }
+
+    static Process StartApp(string dataHome, string input)
+    {
         string example = Path.Combine(System.AppContext.BaseDirectory, "Example.dll");
         var start = new ProcessStartInfo("dotnet", "\"" + example + "\"") { RedirectStandardInput = true, RedirectStandardOutput = true };
-        using (Process app = Process.Start(start))
-        {
-            app.StandardInput.Write("wait 8\nkey Escape\nshow\n");
-            app.StandardInput.Close();
-            string printed = app.StandardOutput.ReadToEnd();
-            app.WaitForExit();
-            Assert.DoesNotContain("time ", printed);
-            Assert.NotEqual(0, app.ExitCode);
-        }
+        start.Environment["XDG_DATA_HOME"] = dataHome;
+        Process app = Process.Start(start);
+        app.StandardInput.Write(input);
+        app.StandardInput.Close();
+        return app;
     }
 
     [Fact]
@@ -254,7 +265,8 @@ public class JobTests : GameTest
         WaitFor(() => State == GameStateManager.GameState.RESULT);
         Run("wait 1.5");
         Assert.Equal(1, PlayerPrefs.GetInt("SuperHitCount"));
-        Assert.Equal(Get<PlayerStatsDm>().goalHighestSpeed, PlayerPrefs.GetInt("GoalHighestSpeed"));
+        Assert.NotEqual(0, Get<GameStatsDm>().GetLastGoalBallSpeed());
+        Assert.Equal(Get<GameStatsDm>().GetLastGoalBallSpeed(), PlayerPrefs.GetInt("GoalHighestSpeed"));
 
         Run("click AchievementsButton");
         Assert.Contains("achievement_first_super-0;", PlayerPrefs.GetString("Achievements", ""));

@@ -162,7 +162,7 @@ namespace UnityEngine
         static Dictionary<string, int> ints;
         static Dictionary<string, string> strings;
 
-        static string filePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "arcade-game", "playerprefs.json");
+        static string filePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "arcade-game", "playerprefs.json");
 
         /// <summary>Where the prefs are kept; pointing it at a file reads that file at next use.</summary>
         public static string path
