@@ -236,23 +236,28 @@ public class JobTests : GameTest
 
         // The back key in the menu closes the app; a setting changed just before is kept.
         string data = Path.Combine(Path.GetTempPath(), "data-" + System.Guid.NewGuid().ToString("N"));
-        Process app = StartApp(data, "wait 8\nclick SettingsButton\nwait 1.2\nclick MuteButton\nkey Escape\nwait 1.2\nkey Escape\nshow\n");
-        Assert.DoesNotContain("time ", app.StandardOutput.ReadToEnd());
-        app.WaitForExit();
-        Assert.NotEqual(0, app.ExitCode);
-        Assert.Contains("menu music (muted)", StartApp(data, "wait 8\nshow\n").StandardOutput.ReadToEnd());
+        int exitCode;
+        Assert.DoesNotContain("time ", RunApp(data, "wait 8\nclick SettingsButton\nwait 1.2\nclick MuteButton\nkey Escape\nwait 1.2\nkey Escape\nshow\n", out exitCode));
+        Assert.NotEqual(0, exitCode);
+        Assert.Contains("menu music (muted)", RunApp(data, "wait 8\nshow\n", out exitCode));
         Directory.Delete(data, true);
     }
 
-    static Process StartApp(string dataHome, string input)
+    /// <summary>The example as its own process, its prefs under dataHome; returns what it printed.</summary>
+    static string RunApp(string dataHome, string input, out int exitCode)
     {
         string example = Path.Combine(System.AppContext.BaseDirectory, "Example.dll");
         var start = new ProcessStartInfo("dotnet", "\"" + example + "\"") { RedirectStandardInput = true, RedirectStandardOutput = true };
         start.Environment["XDG_DATA_HOME"] = dataHome;
-        Process app = Process.Start(start);
-        app.StandardInput.Write(input);
-        app.StandardInput.Close();
-        return app;
+        using (Process app = Process.Start(start))
+        {
+            app.StandardInput.Write(input);
+            app.StandardInput.Close();
+            string printed = app.StandardOutput.ReadToEnd();
+            app.WaitForExit();
+            exitCode = app.ExitCode;
+            return printed;
+        }
     }
 
     [Fact]
