@@ -176,7 +176,7 @@ public class BallDef : MonoBehaviour {
 		ballSuperTrailDirt.startColor = nBg.digColor;
 	}
 	void HandleWallHit (float ballSpeed) {
-		ballSpark.Emit(Mathf.RoundToInt(baseSuperHitParticleCount * 0.3f));
+		ballSpark.Emit(baseWallHitParticleCount);
 	}
 	void HandleServeHit (int currentPlayer) {
 		HideServeArrow ();

@@ -245,6 +245,9 @@ public class BallManager : MonoBehaviour {
 	void InitBall () {
 		SwitchBallState(BallState.OUT);
 		spawnDelayedAction.Kill();
+		// A pending freeze or charge must not set the parked ball moving again.
+		freezeDelayedAction.Kill();
+		chargeDelayedAction.Kill();
 		superHitLevel = 0;
 		ballSpeed = initBallSpeed;
 		currentSpeedFactor = initSpeedFactor;

@@ -14,6 +14,10 @@ public class BallSpeedlineDef : MonoBehaviour {
 	public Vector2 pauseTimeRange;
 
 	private List<ParticleSystem> mParticleSystems;
+	/// <summary>
+	/// The pending step of each emitter's chain, killed on stop so an old chain cannot run on.
+	/// </summary>
+	private TimeManager.Action[] pendingActions;
 	private bool isPlaying;
 
 # region Unity Messages
@@ -28,6 +32,7 @@ public class BallSpeedlineDef : MonoBehaviour {
 
 	void Awake () {
 		mParticleSystems = GetComponentsInChildren<ParticleSystem>().ToList();
+		pendingActions = new TimeManager.Action[mParticleSystems.Count];
 	}
 
 # endregion
@@ -69,7 +74,7 @@ public class BallSpeedlineDef : MonoBehaviour {
 			return;
 		}
 		mParticleSystems[i].enableEmission = true;
-		TimeManager.DelayedAction(
+		pendingActions[i] = TimeManager.DelayedAction(
 			Random.Range(activatedTimeRange.x, activatedTimeRange.y),
 			()=>{
 				hideSpeedline(i);
@@ -83,7 +88,7 @@ public class BallSpeedlineDef : MonoBehaviour {
 			return;
 		}
 		mParticleSystems[i].enableEmission = false;
-		TimeManager.DelayedAction(
+		pendingActions[i] = TimeManager.DelayedAction(
 			Random.Range(pauseTimeRange.x, pauseTimeRange.y),
 			()=>{
 				displaySpeedline(i);
@@ -105,7 +110,7 @@ public class BallSpeedlineDef : MonoBehaviour {
 			// A per-iteration copy gives each callback its own index, because the loop variable is
 			// shared across iterations.
 			int psId = i;
-			TimeManager.DelayedAction(
+			pendingActions[psId] = TimeManager.DelayedAction(
 				Random.value*pauseTimeRange.x,
 				()=>{
 					displaySpeedline(psId);
@@ -117,6 +122,7 @@ public class BallSpeedlineDef : MonoBehaviour {
 	public void StopSpeedlines () {
 		for (int i = 0; i < mParticleSystems.Count; ++i) {
 			mParticleSystems[i].enableEmission = false;
+			if (pendingActions[i] != null) pendingActions[i].Kill();
 		}
 		isPlaying = false;
 	}

@@ -125,6 +125,8 @@ public class EveryPlayManager : MonoBehaviour {
 	}
 
 	public void OpenLastReplayAction () {
+		// Stops recording so the match just played is the last recording.
+		StopRecording();
 		Everyplay.PlayLastRecording ();
 	}
 }

@@ -67,8 +67,9 @@ public class GameStateManager : MonoBehaviour {
 		gsm.OnLeaving(prevGameState);
 		gsm.OnEntering(newGameState);
 
-		// Instance copy of the state, used by the debug trace.
-		gsm.gameStateP = newGameState;
+		// Instance copy of the state, used by the debug trace. It reads the current state, which a
+		// nested switch in OnEntering may have changed.
+		gsm.gameStateP = gameState;
 	}
 	
 	public static void SwitchState (GameState newGameState, float delay) {

@@ -189,8 +189,9 @@ public class MatchManager : MonoBehaviour
 
 	void GoalToMatchOut (int playerId)
 	{
-		// A delayed serve that fires after the match ended must not restart play.
-		if (matchState == MatchState.RESULT)
+		// A delayed serve that fires after the GOAL pause ended (result, menu or a new match) must
+		// not restart play.
+		if (matchState != MatchState.GOAL)
 			return;
 		
 		if (onGoalOut!=null)

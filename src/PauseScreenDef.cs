@@ -16,6 +16,8 @@ public class PauseScreenDef : MonoBehaviour {
 	Vector2 resumeHidePos;
 	Vector2 menuHidePos;
 
+	Sequence hideSeq;
+
 	ButtonDef resumeButton;
 	ButtonDef menuButton;
 
@@ -84,6 +86,8 @@ public class PauseScreenDef : MonoBehaviour {
 	}
 
 	void Display () {
+		// A hide still running must not go on to close the panel and resume time.
+		hideSeq.Kill();
 		container.SetActive(true);
 
 		resumeButton.Reinit();
@@ -112,6 +116,7 @@ public class PauseScreenDef : MonoBehaviour {
 		float randRange = outTime * outTimeRandomRatio;
 
 		Sequence seq = DOTween.Sequence();
+		hideSeq = seq;
 		seq.Append(resume.DOAnchorPos(resumeHidePos, outTime + Random.Range(-randRange, randRange), false).SetEase(Ease.InBounce));
 		seq.Join(menu.DOAnchorPos(menuHidePos, outTime + Random.Range(-randRange, randRange), false).SetEase(Ease.InBounce));
 		seq.AppendCallback(UiManager.AllowInteraction);

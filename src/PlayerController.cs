@@ -159,7 +159,9 @@ public class PlayerController : MonoBehaviour {
                         onRecovered();
                 }
                 // Clearing the last position stops the first touch after recovery being read as
-                // one large drag from an old point.
+                // one large drag from an old point. The touch is still tracked, as in STOP, so a
+                // lifted finger's id is let go.
+                GetMyTouchPosition();
                 touchLastPosition = -Vector2.one;                               // reseta o input 
                 break;
 
@@ -183,6 +185,7 @@ public class PlayerController : MonoBehaviour {
                     if (onRecovered != null)
                         onRecovered();
                 }
+                GetMyTouchPosition();
                 touchLastPosition = -Vector2.one;                               // reseta o input
                 break;
             
@@ -317,8 +320,8 @@ public class PlayerController : MonoBehaviour {
 
         for (var i = 0; i < Input.touchCount; i++) {
 
-            // Only the first Began touch in the list records a start time. The loop then stops, so
-            // an Ended touch later in the list is missed this frame.
+            // Only the first Began touch in this player's area records a start time. The loop then
+            // stops, so an Ended touch later in the list is missed this frame.
             Touch touch = Input.touches[i];
 
             // caso o touch atual tenha terminado
@@ -333,7 +336,7 @@ public class PlayerController : MonoBehaviour {
             }
 
             // caso o touch comece guarda o tempo de inicio
-            if (touch.phase == TouchPhase.Began) {
+            if (touch.phase == TouchPhase.Began && touchableScreenArea.Contains(touch.position)) {
                 touchStartTime = TimeManager.time;
                 break;
             }
@@ -456,6 +459,8 @@ public class PlayerController : MonoBehaviour {
 
             // transforma a posição de pixel para a posição atual do launcher e seta nos dois eixos 
             mTransform.localPosition += (Camera.main.ScreenToWorldPoint(v3Move) - Camera.main.ScreenToWorldPoint((Vector3)Vector2.zero)) * playerManager.moveSpeed;
+            // The next move before FixedUpdate is clamped from the new position.
+            batRect = GetBatRect();
         }
 
         // salva o movimento
@@ -464,7 +469,7 @@ public class PlayerController : MonoBehaviour {
 
     /// <summary>
     /// Clamps the move so the bat rect stays inside movableScreenArea, using the batRect from the
-    /// last FixedUpdate. Example: xMin 0, bat xMin 5, move -8 gives a move of -5.
+    /// last FixedUpdate or move. Example: xMin 0, bat xMin 5, move -8 gives a move of -5.
     /// </summary>
     Vector2 CheckPlayerMoveBoundaries(Vector2 move) {
 

@@ -63,6 +63,9 @@ public class ShareManager : MonoBehaviour
 		tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		tex.Apply();
 		
+		// The previous screenshot is freed before the new one takes its place.
+		if (imageToShare != null)
+			Destroy(imageToShare);
 		imageToShare = tex;
 		
 		SPShareUtility.ShareMedia(textToShare, textToShare + " - http://games.example/arcade-game", imageToShare);

@@ -151,7 +151,7 @@ public class SoundPlayerManager : MonoBehaviour {
 		// Stops the charging clip's source by reference, but it may already be replaying another
 		// sound if the pool reused it.
 		soundManager.StopSound(chargingAs);
-		soundManager.PlaySound(superHitFailSa);
+		soundManager.PlaySound(superHitSa);
 		soundManager.PlaySound(doubleSuperHitSa);
 	}
 

@@ -43,8 +43,8 @@ public class SplashScreenDef : MonoBehaviour
         if (isDisplayingSplashScreen)
         {
             // Every touch that ends this frame advances one screen, so two fingers lifting
-            // together skip two screens.
-            for (var i = 0; i < Input.touchCount; i++)
+            // together skip two screens; once the last screen is hidden the rest are ignored.
+            for (var i = 0; i < Input.touchCount && isDisplayingSplashScreen; i++)
             {
                 if (Input.GetTouch(i).phase == TouchPhase.Ended)
                 {

@@ -63,8 +63,9 @@ public class TimeManager : MonoBehaviour {
 		displaySeq.AppendInterval(delay);
 		displaySeq.AppendCallback(callback);
 		displaySeq.Play();
-		// Added to the list so that pausing the game also stops this delay. Entries are never
-		// removed here.
+		// Added to the list so that pausing the game also stops this delay. Finished or killed
+		// entries are removed first.
+		sequences.RemoveAll(s => !s.IsActive());
 		sequences.Add(displaySeq);
 
 		Action nAction = new Action(displaySeq);

@@ -20,6 +20,7 @@ public class TransitionDef : MonoBehaviour
 
     private static Material transitionMaterial;
     private static Image mImage;
+    private static Sprite patternSprite;
     private static int texSize;
     private static float repeatScale;
 
@@ -105,6 +106,14 @@ public class TransitionDef : MonoBehaviour
         tex.filterMode = FilterMode.Point;
 
         var sp = Sprite.Create(tex, new Rect(0, 0, texSize, texSize), new Vector2(0.5f, 0.5f), 100f);
+
+        // The previous pattern is no longer shown, so its sprite and texture are freed.
+        if (patternSprite != null)
+        {
+            Destroy(patternSprite.texture);
+            Destroy(patternSprite);
+        }
+        patternSprite = sp;
 
         mImage.sprite = sp;
     }

@@ -326,6 +326,8 @@ namespace DG.Tweening
             return t;
         }
 
+        public static bool IsActive(this Tween t) { return t != null && !t.killed; }
+
         public static void TogglePause(this Tween t)
         {
             if (t != null && !t.killed) t.isPlaying = !t.isPlaying;

@@ -165,10 +165,8 @@ public static class Everyplay
         Console.WriteLine("[recorder] " + recordings.Count + " recording(s)" + string.Concat(recordings.Select(r => "\n  " + Describe(r))));
     }
 
-    /// <summary>A recording still running is ended first: it is the last one.</summary>
     public static void PlayLastRecording()
     {
-        StopRecording();
         Console.WriteLine(recordings.Count == 0 ? "[recorder] nothing recorded yet" : "[recorder] replay: " + Describe(recordings.Last()));
     }
 

@@ -137,6 +137,10 @@ public class JobTests : GameTest
         Assert.Equal(640f, server == 0 ? bat.xMax : bat.xMin, 0);
         Run("touch 3 " + (server == 0 ? 630 : 650) + " 710", "touch 3 " + (server == 0 ? 82 : 1197) + " 395", "lift 3");
 
+        // A long press is no serve, even when the other player's finger comes down before it lifts.
+        Run("touch 4 " + X(server) + " 360", "wait 1", "touch 5 " + X(1 - server) + " 360", "lift 4", "lift 5");
+        Assert.Equal(BallManager.BallState.SERVE, Ball.ballState);
+
         ServeStraight();
         Assert.Equal(BallManager.BallState.STOP, Ball.ballState);
         WaitFor(() => Ball.playerToReceive == server);
@@ -168,6 +172,7 @@ public class JobTests : GameTest
         Run("key P");
         Assert.False(TimeManager.isPaused);
 
+        ServeStraight();
         Run("background");
         Assert.True(TimeManager.isPaused);
         Assert.Equal(GameStateManager.GameState.SETTINGS, State);
@@ -175,6 +180,16 @@ public class JobTests : GameTest
         WaitFor(() => State == GameStateManager.GameState.MENU);
         Run("wait 1");
         Assert.False(TimeManager.isPaused);
+        Assert.Equal(BallManager.BallState.OUT, Ball.ballState);
+
+        // Left during the pause after a goal, the match does not serve again over the menu.
+        StartMatch("VersusButton");
+        MoveAway(1 - Server);
+        ServeStraight();
+        WaitFor(() => Ball.ballState == BallManager.BallState.OUT);
+        Run("background", "foreground", "wait 1.5", "click PauseMenuButton", "wait 2");
+        Assert.Equal(GameStateManager.GameState.MENU, State);
+        Assert.Equal(BallManager.BallState.OUT, Ball.ballState);
     }
 
     [Fact]

@@ -29,6 +29,11 @@ namespace UnityEngine
         }
 
         internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
+
+        /// <summary>Frees what the object holds; the game destroys only textures and sprites it made.</summary>
+        public static void Destroy(Object obj) { if (obj != null) obj.Release(); }
+
+        internal virtual void Release() { }
     }
 
     public class ScriptableObject : Object

@@ -144,7 +144,7 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        readonly Color[] pixels;
+        Color[] pixels;
 
         public TextureWrapMode wrapMode;
         public FilterMode filterMode = FilterMode.Bilinear;
@@ -163,6 +163,8 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
         public void Apply() { }
+
+        internal override void Release() { pixels = null; }
 
         /// <summary>
         /// Copies the screen's pixels; with nothing drawn here, the screen shows the main camera's
@@ -184,7 +186,9 @@ namespace UnityEngine
     {
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { name = texture.name };
+            return new Sprite { name = texture.name, texture = texture };
         }
+
+        public Texture2D texture { get; private set; }
     }
 }
