@@ -77,8 +77,8 @@ public class MatchManager : MonoBehaviour
 			else
 			{
 				SwitchState(MatchState.GOAL);
-				// After the delay the player who scored gets the serve, unless the match reached
-				// RESULT in the meantime.
+				// After the delay the player who scored gets the serve, unless the GOAL pause
+				// ended in the meantime.
 				TimeManager.DelayedAction(goalToServeDelay, () => GoalToMatchOut(playerId));
 			}
 		}
