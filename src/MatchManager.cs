@@ -181,7 +181,11 @@ public class MatchManager : MonoBehaviour
 		}
 		case MatchState.RESULT:
 		{
-			TimeManager.DelayedAction(resultToResultScreenDelay, () => GameStateManager.SwitchState(GameStateManager.GameState.RESULT));
+			// Left for the menu in the meantime, the results screen is not shown.
+			TimeManager.DelayedAction(resultToResultScreenDelay, () => {
+				if (matchState == MatchState.RESULT)
+					GameStateManager.SwitchState(GameStateManager.GameState.RESULT);
+			});
 			break;
 		}
 		}

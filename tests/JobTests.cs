@@ -190,6 +190,14 @@ public class JobTests : GameTest
         Run("background", "foreground", "wait 1.5", "click PauseMenuButton", "wait 2");
         Assert.Equal(GameStateManager.GameState.MENU, State);
         Assert.Equal(BallManager.BallState.OUT, Ball.ballState);
+
+        // Nor does the results screen come up over the menu when the run ended just before.
+        StartMatch("SuperButton");
+        MoveAway(1 - Server);
+        ServeStraight();
+        WaitFor(() => Ball.ballState == BallManager.BallState.OUT);
+        Run("background", "foreground", "wait 1.5", "click PauseMenuButton", "wait 2");
+        Assert.Equal(GameStateManager.GameState.MENU, State);
     }
 
     [Fact]
