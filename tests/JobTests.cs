@@ -182,22 +182,18 @@ public class JobTests : GameTest
         Assert.False(TimeManager.isPaused);
         Assert.Equal(BallManager.BallState.OUT, Ball.ballState);
 
-        // Left during the pause after a goal, the match does not serve again over the menu.
-        StartMatch("VersusButton");
-        MoveAway(1 - Server);
-        ServeStraight();
-        WaitFor(() => Ball.ballState == BallManager.BallState.OUT);
-        Run("background", "foreground", "wait 1.5", "click PauseMenuButton", "wait 2");
-        Assert.Equal(GameStateManager.GameState.MENU, State);
-        Assert.Equal(BallManager.BallState.OUT, Ball.ballState);
-
-        // Nor does the results screen come up over the menu when the run ended just before.
-        StartMatch("SuperButton");
-        MoveAway(1 - Server);
-        ServeStraight();
-        WaitFor(() => Ball.ballState == BallManager.BallState.OUT);
-        Run("background", "foreground", "wait 1.5", "click PauseMenuButton", "wait 2");
-        Assert.Equal(GameStateManager.GameState.MENU, State);
+        // Left during the pause after a versus goal, the match does not serve again over the
+        // menu; left just after a time-attack run ended, the results screen does not come up.
+        foreach (string button in new[] { "VersusButton", "SuperButton" })
+        {
+            StartMatch(button);
+            MoveAway(1 - Server);
+            ServeStraight();
+            WaitFor(() => Ball.ballState == BallManager.BallState.OUT);
+            Run("background", "foreground", "wait 1.5", "click PauseMenuButton", "wait 2");
+            Assert.Equal(GameStateManager.GameState.MENU, State);
+            Assert.Equal(BallManager.BallState.OUT, Ball.ballState);
+        }
     }
 
     [Fact]
