@@ -606,8 +606,8 @@ public class BallManager : MonoBehaviour {
 		DOTween.Kill(0);
 		
 		// Converts the 0..1 swing ratio to -1..1, which then picks the serve angle.
-		float serveRotTween = serveRotRatio * 2 - 1;
-		float verticalSpeed = ballSpeed.y * serveRotTween * serveAnglefactor;
+		float serveSwing = serveRotRatio * 2 - 1;
+		float verticalSpeed = ballSpeed.y * serveSwing * serveAnglefactor;
 		// The horizontal part gets what is left of ballSpeed.y once the vertical share is taken
 		// out.
 		float horizontalSpeed = ballSpeed.y - Mathf.Abs(verticalSpeed);

@@ -84,11 +84,11 @@ public class BubbleDef : MonoBehaviour {
 	public void Display () {
 
 		//Choose either X or/and Y axis flip
-		int r = Random.value > 0.5f ? -1 : 1;
-		int r2 = Random.value > 0.5f ? -1 : 1;
+		int flipX = Random.value > 0.5f ? -1 : 1;
+		int flipY = Random.value > 0.5f ? -1 : 1;
 		// Each axis is flipped independently, so the background shows in one of four mirror
 		// orientations.
-		bgTransform.localScale = new Vector3 (r, r2, 1);
+		bgTransform.localScale = new Vector3 (flipX, flipY, 1);
 
 		//Cleaning
 		for (int i = 0; i < pictoSpawns.Count; i++) {

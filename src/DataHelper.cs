@@ -28,19 +28,19 @@ public class DataHelper : MonoBehaviour {
         if (dataToParse != string.Empty) {
             
             // quebra a string e guarda em um array, as linhas de acordo com o KEY
-            string[] q = dataToParse.Split(";"[0]);
+            string[] rows = dataToParse.Split(";"[0]);
 
             // percorre todos os elementos, quebrando por coluna, onde as primeiras indexes da linha sao todas as row data
-            for (int i = 0; i < q.Length; i++) {
+            for (int i = 0; i < rows.Length; i++) {
 
                 // caso esteja vazio sai do loop
-                if (q[i] == string.Empty)
+                if (rows[i] == string.Empty)
                     break;
 
-                string[] r = q[i].Split("-"[0]);
+                string[] columns = rows[i].Split("-"[0]);
 
                 // adiciona as linhas
-                parsedData.Add(r.ToList());
+                parsedData.Add(columns.ToList());
 
             }
         }

@@ -94,9 +94,9 @@ public class EveryPlayManager : MonoBehaviour {
 	void HandleMatchEnded (int scoreP1, int scoreP2, int playerId) {
 		SetMetadata(scoreP1, scoreP2, playerId);
 		// Replay buttons are enabled only if a recording is still running when the match ends.
-		bool b = Everyplay.IsRecording();
+		bool isRecording = Everyplay.IsRecording();
 		for(int i = 0; i < watchReplayButtons.Count; i ++) {
-			watchReplayButtons[i].SetIsInteractable (b);
+			watchReplayButtons[i].SetIsInteractable (isRecording);
 		}
 	}
 

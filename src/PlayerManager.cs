@@ -21,7 +21,7 @@ public class PlayerManager : MonoBehaviour
 	private void OnEnable () 
 	{
 		GameStateManager.onStateChanged += HandleGameStateChanged;
-		MatchManager.onStateChanged += HandleonStateChanged;
+		MatchManager.onStateChanged += HandleMatchStateChanged;
 		MatchManager.onServiceDetermined += HandleServiceDetermined;
 		MatchManager.onGoalOut += HandleGoalOut;
 		CoinDef.onCoinFlipped += HandleCoinFlipped;
@@ -30,7 +30,7 @@ public class PlayerManager : MonoBehaviour
 	private void OnDisable () 
 	{
 		GameStateManager.onStateChanged -= HandleGameStateChanged;
-		MatchManager.onStateChanged -= HandleonStateChanged;
+		MatchManager.onStateChanged -= HandleMatchStateChanged;
 		MatchManager.onServiceDetermined -= HandleServiceDetermined;
 		MatchManager.onGoalOut -= HandleGoalOut;
 		CoinDef.onCoinFlipped -= HandleCoinFlipped;
@@ -80,7 +80,7 @@ public class PlayerManager : MonoBehaviour
 		players[servingPlayerId].ChangePlayerState(PlayerController.PlayerState.SERVE);
 	}
 
-	void HandleonStateChanged (MatchManager.MatchState nState,MatchManager.MatchState oState)
+	void HandleMatchStateChanged (MatchManager.MatchState nState,MatchManager.MatchState oState)
 	{
 		switch (nState)
 		{

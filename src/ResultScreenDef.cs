@@ -192,9 +192,9 @@ public class ResultScreenDef : MonoBehaviour {
     menuButton.Reinit();
     replayButton.Reinit();
     
-    // Despite the name this is the score's x, reused as the menu's target x too, so score and menu
-    // end up sharing the same x and move only vertically to y 0.
-    float scoreYPos = score.anchoredPosition.x;
+    // The score's x, reused as the menu's target x too, so score and menu end up sharing the same
+    // x and move only vertically to y 0.
+    float scoreXPos = score.anchoredPosition.x;
     // Each tween's duration is jittered by up to ±ratio of inTime, e.g. 1s with 0.05 gives 0.95s
     // to 1.05s, so panels arrive slightly apart.
     float randomDelay = inTime * inTimeRandomRatio;
@@ -204,11 +204,11 @@ public class ResultScreenDef : MonoBehaviour {
     UiManager.PreventInteraction();
     Sequence s = DOTween.Sequence();
     s.Join(portrait.DOAnchorPos(Vector2.zero, inTime + Random.Range(-randomDelay, randomDelay)).SetEase(Ease.OutCubic));
-    s.Join(score.DOAnchorPos(new Vector2(scoreYPos, 0), inTime + Random.Range(-randomDelay, randomDelay)).SetEase(Ease.OutCubic));
+    s.Join(score.DOAnchorPos(new Vector2(scoreXPos, 0), inTime + Random.Range(-randomDelay, randomDelay)).SetEase(Ease.OutCubic));
     
     float menuDelay = inTime + Random.Range(-randomDelay, randomDelay);
     
-    s.Join(menu.DOAnchorPos(new Vector2(scoreYPos, 0), menuDelay).SetEase(Ease.OutCubic));
+    s.Join(menu.DOAnchorPos(new Vector2(scoreXPos, 0), menuDelay).SetEase(Ease.OutCubic));
     
     s.AppendCallback(() => UiManager.AllowInteraction());
   }

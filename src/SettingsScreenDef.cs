@@ -12,7 +12,7 @@ public class SettingsScreenDef : MonoBehaviour {
   RectTransform mute;
   RectTransform rotationLock;
   RectTransform saveBattery;
-  RectTransform noVibrations;
+  RectTransform vibrations;
   RectTransform bg;
   
   Vector2 muteHidePos;
@@ -64,12 +64,12 @@ public class SettingsScreenDef : MonoBehaviour {
     mute = containerT.GetChild(1).GetComponent<RectTransform>();
     rotationLock = containerT.GetChild(2).GetComponent<RectTransform>();
     saveBattery = containerT.GetChild(3).GetComponent<RectTransform>();
-    noVibrations = containerT.GetChild(4).GetComponent<RectTransform>();
+    vibrations = containerT.GetChild(4).GetComponent<RectTransform>();
     
     muteButton = mute.GetChild(0).GetComponent<ButtonDef>();
     rotationLockButton = rotationLock.GetChild(0).GetComponent<ButtonDef>();
     saveBatteryButton = saveBattery.GetChild(0).GetComponent<ButtonDef>();
-    vibrationsButton = noVibrations.GetChild(0).GetComponent<ButtonDef>();
+    vibrationsButton = vibrations.GetChild(0).GetComponent<ButtonDef>();
     
     // Scene placement is taken as the hidden position, so it must be captured before any tween
     // moves the panels.
@@ -84,7 +84,7 @@ public class SettingsScreenDef : MonoBehaviour {
     muteHidePos = mute.anchoredPosition;
     rotationLockHidePos = rotationLock.anchoredPosition;
     saveBatteryHidePos = saveBattery.anchoredPosition;
-    vibrationsHidePos = noVibrations.anchoredPosition;
+    vibrationsHidePos = vibrations.anchoredPosition;
     bgHidePos = bg.anchoredPosition;
   }
 
@@ -99,7 +99,7 @@ public class SettingsScreenDef : MonoBehaviour {
     mute.anchoredPosition = muteHidePos;
     rotationLock.anchoredPosition = rotationLockHidePos;
     saveBattery.anchoredPosition = saveBatteryHidePos;
-    noVibrations.anchoredPosition = vibrationsHidePos;
+    vibrations.anchoredPosition = vibrationsHidePos;
 
     float randomDelay = inTime * inTimeRandomRatio;
     
@@ -113,7 +113,7 @@ public class SettingsScreenDef : MonoBehaviour {
     
     s.Join(rotationLock.DOAnchorPos(Vector2.zero, inTime * 0.65f + Rand.Range(-randomDelay, randomDelay)).SetEase(Ease.OutCubic));
     s.Join(saveBattery.DOAnchorPos(Vector2.zero, inTime * 0.65f + Rand.Range(-randomDelay, randomDelay)).SetEase(Ease.OutCubic));
-    s.Join(noVibrations.DOAnchorPos(Vector2.zero, inTime * 0.65f + Rand.Range(-randomDelay, randomDelay)).SetEase(Ease.OutCubic));
+    s.Join(vibrations.DOAnchorPos(Vector2.zero, inTime * 0.65f + Rand.Range(-randomDelay, randomDelay)).SetEase(Ease.OutCubic));
 
     s.AppendCallback(() => UiManager.AllowInteraction());
   }
@@ -129,7 +129,7 @@ public class SettingsScreenDef : MonoBehaviour {
     
     s.Join(rotationLock.DOAnchorPos(rotationLockHidePos, outTime * 0.65f + Rand.Range(-randomDelay, randomDelay)).SetEase(Ease.InCubic));
     s.Join(saveBattery.DOAnchorPos(saveBatteryHidePos, outTime * 0.65f + Rand.Range(-randomDelay, randomDelay)).SetEase(Ease.InCubic));
-    s.Join(noVibrations.DOAnchorPos(vibrationsHidePos, outTime * 0.65f + Rand.Range(-randomDelay, randomDelay)).SetEase(Ease.InCubic));
+    s.Join(vibrations.DOAnchorPos(vibrationsHidePos, outTime * 0.65f + Rand.Range(-randomDelay, randomDelay)).SetEase(Ease.InCubic));
     
     s.Append(bg.DOAnchorPos(bgHidePos, outTime * 0.35f).SetEase(Ease.InCubic));    
     s.AppendCallback(() => UiManager.AllowInteraction());

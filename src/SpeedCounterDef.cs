@@ -10,7 +10,7 @@ public class SpeedCounterDef : MonoBehaviour {
   Transform mTransform;
   Transform mContainer;
   Animator mAnimator;
-  Image C, D, U;
+  Image hundreds, tens, units;
 
   GameStatsDm gameStatsDm;
   
@@ -27,9 +27,9 @@ public class SpeedCounterDef : MonoBehaviour {
     mAnimator   = GetComponent<Animator>();
     mAnimator.speed = animatorSpeed;
 
-    C = mContainer.GetChild(1).GetChild(0).GetComponent<Image>();
-    D = mContainer.GetChild(1).GetChild(1).GetComponent<Image>();
-    U = mContainer.GetChild(1).GetChild(2).GetComponent<Image>();
+    hundreds = mContainer.GetChild(1).GetChild(0).GetComponent<Image>();
+    tens = mContainer.GetChild(1).GetChild(1).GetComponent<Image>();
+    units = mContainer.GetChild(1).GetChild(2).GetComponent<Image>();
     
     gameStatsDm = Managers.DataManagers.GetComponent<GameStatsDm>();
   }
@@ -83,12 +83,12 @@ public class SpeedCounterDef : MonoBehaviour {
     }
 
     // E.g. 347 gives 3, then (347-300)/10 = 4, then 347-300-40 = 7.
-    int Cn = n / 100;
-    int Dn = (int) (n - Cn * 100) / 10;
-    int Un = (int) (n - Cn * 100 - Dn * 10);
+    int hundredsDigit = n / 100;
+    int tensDigit = (n - hundredsDigit * 100) / 10;
+    int unitsDigit = n - hundredsDigit * 100 - tensDigit * 10;
     
-    C.sprite = numbers[Cn];
-    D.sprite = numbers[Dn];
-    U.sprite = numbers[Un];
+    hundreds.sprite = numbers[hundredsDigit];
+    tens.sprite = numbers[tensDigit];
+    units.sprite = numbers[unitsDigit];
   }
 }
