@@ -554,8 +554,7 @@ public class BallManager : MonoBehaviour {
 	#region Getters
 	
 	public Rect GetBallRect () {
-		Rect ballRect = screenManager.ConvertWorldPosToGameRect(ballOriginT.position, ballSize);
-		return ballRect;
+		return screenManager.ConvertWorldPosToGameRect(ballOriginT.position, ballSize);
 	}
 	
 	public List<Rect> GetBallRects () {

@@ -77,7 +77,7 @@ public class CoinDef : MonoBehaviour {
 		// slightly instead of stretching the others.
 		float singleFlipTime = flipTotalTime / flipCount;
 		
-		float totalFlipTime = singleFlipTime * totalFlipCount;;
+		float totalFlipTime = singleFlipTime * totalFlipCount;
 		
 	  	
 		Vector3 originalRot = (coinSide == 0)? new Vector3(redSideRot, 0,0) : new Vector3(blueSideRot, 0,0);

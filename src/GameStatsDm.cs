@@ -51,11 +51,10 @@ public class GameStatsDm : MonoBehaviour {
     public int GetLastGoalBallSpeed() {
         
         // Returns 0 when no goal has been recorded yet.
-        int ballSpeed = 0;
         if (matchGoalBallSpeeds.Count > 0) {
             return matchGoalBallSpeeds[matchGoalBallSpeeds.Count - 1];
         }
 
-        return ballSpeed;
+        return 0;
     }
 }

@@ -455,10 +455,8 @@ public class PlayerController : MonoBehaviour {
             // checa se este movimento pode ser feito e ajusta quando necessário
             move = CheckPlayerMoveBoundaries(move);
 
-            Vector3 v3Move = (Vector3)move;
-
             // transforma a posição de pixel para a posição atual do launcher e seta nos dois eixos 
-            mTransform.localPosition += (Camera.main.ScreenToWorldPoint(v3Move) - Camera.main.ScreenToWorldPoint((Vector3)Vector2.zero)) * playerManager.moveSpeed;
+            mTransform.localPosition += (Camera.main.ScreenToWorldPoint(move) - Camera.main.ScreenToWorldPoint(Vector3.zero)) * playerManager.moveSpeed;
             // The next move before FixedUpdate is clamped from the new position.
             batRect = GetBatRect();
         }

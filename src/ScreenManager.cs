@@ -69,8 +69,7 @@ public class ScreenManager : MonoBehaviour
     }
     public Rect ConvertRectRatioToScreenRect(Rect rectRatio)
     {
-        Rect result = new Rect(rectRatio.x * resolutionManager.currentResolution.x, rectRatio.y * resolutionManager.currentResolution.y, rectRatio.width * resolutionManager.currentResolution.x, rectRatio.height * resolutionManager.currentResolution.y);
-        return result;
+        return new Rect(rectRatio.x * resolutionManager.currentResolution.x, rectRatio.y * resolutionManager.currentResolution.y, rectRatio.width * resolutionManager.currentResolution.x, rectRatio.height * resolutionManager.currentResolution.y);
     }
     public Rect ConvertRectRatioToGameRect(Rect rectRatio)
     {
@@ -79,21 +78,19 @@ public class ScreenManager : MonoBehaviour
         float dx = (resolutionManager.currentResolution.x - refResolution.x * refToScreenRatio) * 0.5f;
         float dy = (resolutionManager.currentResolution.y - refResolution.y * refToScreenRatio) * 0.5f;
 
-        Rect result = new Rect(dx + rectRatio.x * refResolution.x * refToScreenRatio, dy + rectRatio.y * refResolution.y * refToScreenRatio,
+        return new Rect(dx + rectRatio.x * refResolution.x * refToScreenRatio, dy + rectRatio.y * refResolution.y * refToScreenRatio,
         rectRatio.width * refResolution.x * refToScreenRatio,
         rectRatio.height * refResolution.y * refToScreenRatio);
-        return result;
     }
 
     public Rect ConvertWorldPosToGameRect(Vector2 pos, Vector2 size)
     {
         // The world origin is the screen center, so half the visible area is added before
         // converting units to pixels.
-        Rect result = new Rect((pos.x + cameraVisibleAreaSize.x * 0.5f) * unitToPixelRatio * refToScreenRatio,
+        return new Rect((pos.x + cameraVisibleAreaSize.x * 0.5f) * unitToPixelRatio * refToScreenRatio,
         (pos.y + cameraVisibleAreaSize.y * 0.5f) * unitToPixelRatio * refToScreenRatio,
         size.x * refToScreenRatio,
         size.y * refToScreenRatio);
-        return result;
     }
     public void DebugRect(Rect r)
     {

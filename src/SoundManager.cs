@@ -103,8 +103,7 @@ public class SoundManager : MonoBehaviour {
 	public AudioSource PlaySound(SoundAssetSo soundAsset) {
 		Sound tmpSound = GetSound(soundAsset);
 
-		AudioSource asource = PlaySound(tmpSound);
-		return asource;
+		return PlaySound(tmpSound);
 	}
 
 	public AudioSource PlaySound(Sound sfx) {

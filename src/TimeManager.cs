@@ -68,8 +68,7 @@ public class TimeManager : MonoBehaviour {
 		sequences.RemoveAll(s => !s.IsActive());
 		sequences.Add(displaySeq);
 
-		Action nAction = new Action(displaySeq);
-		return nAction;
+		return new Action(displaySeq);
 	}
 
 	/// <summary>
