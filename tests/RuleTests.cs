@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, where a fault would hide behind a job that still runs.</summary>
+/// <summary>The rules the features rest on, where a fault would hide behind a feature that still runs.</summary>
 public class DataRuleTests
 {
     [Fact]

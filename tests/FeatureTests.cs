@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One short test a job, from the start, as a player would drive it.</summary>
-public class JobTests : GameTest
+/// <summary>Each feature driven from the start, as a player would drive it.</summary>
+public class FeatureTests : GameTest
 {
     [Fact]
     public void LaunchShowsEachSplashScreenThenTheMenu()
