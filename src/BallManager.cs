@@ -210,8 +210,6 @@ public class BallManager : MonoBehaviour {
 
 
 	void HandleTimeOutTriggered (int scoreP1, int scoreP2) {
-		freezeDelayedAction.Kill();
-		chargeDelayedAction.Kill();
 		InitBall();
 	}
 	void HandleGoalOut (int playerId) {
