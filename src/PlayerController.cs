@@ -457,8 +457,6 @@ public class PlayerController : MonoBehaviour {
 
             // transforma a posição de pixel para a posição atual do launcher e seta nos dois eixos 
             mTransform.localPosition += (Camera.main.ScreenToWorldPoint(move) - Camera.main.ScreenToWorldPoint(Vector3.zero)) * playerManager.moveSpeed;
-            // The next move before FixedUpdate is clamped from the new position.
-            batRect = GetBatRect();
         }
 
         // salva o movimento
@@ -466,26 +464,29 @@ public class PlayerController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clamps the move so the bat rect stays inside movableScreenArea, using the batRect from the
-    /// last FixedUpdate or move. Example: xMin 0, bat xMin 5, move -8 gives a move of -5.
+    /// Clamps the move so the bat rect stays inside movableScreenArea, using the bat's current rect,
+    /// so a second move before FixedUpdate starts from the new position. Example: xMin 0, bat xMin
+    /// 5, move -8 gives a move of -5.
     /// </summary>
     Vector2 CheckPlayerMoveBoundaries(Vector2 move) {
 
+        Rect currentBatRect = GetBatRect();
+
         // pega o tamanho da HitBox
         if (move.x < 0) {   // caso eu esteja movendo na esquerda, ou seja, no eixo transform.right
-            if (move.x + batRect.xMin < movableScreenArea.xMin)
-                move.x = movableScreenArea.xMin - batRect.xMin;
+            if (move.x + currentBatRect.xMin < movableScreenArea.xMin)
+                move.x = movableScreenArea.xMin - currentBatRect.xMin;
         } else {    // caso eu esteja movendo na direita
-            if (move.x + batRect.xMax > movableScreenArea.xMax)
-                move.x = movableScreenArea.xMax - batRect.xMax;
+            if (move.x + currentBatRect.xMax > movableScreenArea.xMax)
+                move.x = movableScreenArea.xMax - currentBatRect.xMax;
         }
 
         if (move.y < 0) {   // caso eu esteja movendo para baixo
-            if (move.y + batRect.yMin < movableScreenArea.yMin)
-                move.y = movableScreenArea.yMin - batRect.yMin;
+            if (move.y + currentBatRect.yMin < movableScreenArea.yMin)
+                move.y = movableScreenArea.yMin - currentBatRect.yMin;
         } else {    // caso eu esteja movendo para cima
-            if (move.y + batRect.yMax > movableScreenArea.yMax)
-                move.y = movableScreenArea.yMax - batRect.yMax;
+            if (move.y + currentBatRect.yMax > movableScreenArea.yMax)
+                move.y = movableScreenArea.yMax - currentBatRect.yMax;
         }
 
         return move;
