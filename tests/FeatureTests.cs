@@ -146,6 +146,16 @@ public class FeatureTests : GameTest
         WaitFor(() => Ball.playerToReceive == server);
         Assert.Equal(BallManager.BallState.MOVE, Ball.ballState);
         Assert.Matches("heard: (.*, )?hit(,|\n)", Show());
+
+        // A bat that moves up as it meets the ball sends it back upward.
+        float x = X(server), y = 360;
+        Run("touch 6 " + x + " " + y);
+        WaitFor(() => Mathf.Abs(Ball.GetBallRect().center.x - Player(server).batRect.center.x) < 200);
+        for (int frames = 0; Ball.playerToReceive == server && frames < 10; frames++)
+            Run("touch 6 " + (x += server == 0 ? 85 : -85) + " " + (y += 30));
+        Vector2 hit = Ball.GetBallRect().center;
+        Run("lift 6", "wait 0.2");
+        Assert.True(Ball.GetBallRect().center.y > hit.y + 20);
     }
 
     [Fact]
